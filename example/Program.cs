@@ -42,7 +42,7 @@ internal static unsafe class Program
                     IntPtr value;
                     if (type == typeof(sbyte*))
                     {
-                        string text = argument.StartsWith("@") ? argument.Substring(1).PadRight(255) : argument;
+                        string text = argument.StartsWith('@') ? argument.Substring(1).PadRight(255) : argument;
                         byte[] bytes = Encoding.Default.GetBytes(text + "\0");
                         value = Marshal.AllocHGlobal(bytes.Length);
                         Marshal.Copy(bytes, 0, value, bytes.Length);
@@ -54,7 +54,7 @@ internal static unsafe class Program
                     }
                     memory.Add(value);
                     arguments[index] = Pointer.Box(value.ToPointer(), type);
-                    if (type != typeof(sbyte*) || argument.StartsWith("@"))
+                    if (type != typeof(sbyte*) || argument.StartsWith('@'))
                     {
                         outputs.Add((parameters[index].Name, value, type));
                     }

@@ -15,13 +15,14 @@ namespace Xbp2NetService
         /// </summary>
         public static void Compress(string fileName, int quality)
         {
-            byte[] content = File.ReadAllBytes(fileName);
-            using (SKBitmap bitmap = SKBitmap.Decode(content))
+            using (SKData content = SKData.CreateCopy(File.ReadAllBytes(fileName)))
+            using (SKCodec codec = SKCodec.Create(content))
             {
-                if (bitmap == null)
+                if (codec == null)
                 {
                     throw new OutOfMemoryException("'" + fileName + "' is not an image.");
                 }
+                using (SKBitmap bitmap = SKBitmap.Decode(codec))
                 using (SKData jpeg = bitmap.Encode(SKEncodedImageFormat.Jpeg, quality))
                 {
                     File.WriteAllBytes(fileName, jpeg.ToArray());
