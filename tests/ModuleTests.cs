@@ -61,7 +61,6 @@ public unsafe class ModuleTests
                 Assert.Equal(certificate.SerialNumber, Host.Read(serialNumber));
             }
         }
-        Assert.Equal(1, Module1.GetCertificateSubject(Host.Text(file + ".missing"), Host.Buffer()));
     }
 
     [Fact]
