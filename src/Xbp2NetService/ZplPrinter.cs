@@ -41,9 +41,7 @@ namespace Xbp2NetService
                 }
                 if (StartPagePrinter(printer))
                 {
-                    GCHandle pinned = GCHandle.Alloc(bytes, GCHandleType.Pinned);
-                    WritePrinter(printer, pinned.AddrOfPinnedObject(), bytes.Length, out written);
-                    pinned.Free();
+                    WritePrinter(printer, bytes, bytes.Length, out written);
                     EndPagePrinter(printer);
                 }
                 EndDocPrinter(printer);
@@ -102,7 +100,7 @@ namespace Xbp2NetService
         private static extern bool StartPagePrinter(IntPtr printer);
 
         [DllImport("winspool.drv", ExactSpelling = true)]
-        private static extern bool WritePrinter(IntPtr printer, IntPtr bytes, int count, out int written);
+        private static extern bool WritePrinter(IntPtr printer, byte[] bytes, int count, out int written);
 
         [DllImport("winspool.drv", ExactSpelling = true)]
         private static extern bool EndPagePrinter(IntPtr printer);
