@@ -585,8 +585,9 @@ internal class Module1
         try
         {
             string host = new string(hostname);
-            // Each connect replaces the stored client. Send, Receive and Disconnect always use the
-            // latest one.
+            // Each connect closes and replaces the stored client. Send, Receive and Disconnect
+            // always use the latest one.
+            Globals.tcpClient?.Disconnect();
             Globals.tcpClient = new Xbp2NetService.TcpClient(host, port);
             Globals.tcpClient.Connect();
             return 0;
@@ -711,26 +712,25 @@ internal class Module1
         {
             return;
         }
+        IntPtr ansiString = Marshal.StringToHGlobalAnsi(@string);
         try
         {
-            IntPtr ansiString = Marshal.StringToHGlobalAnsi(@string);
-            try
+            sbyte* end = stringDestination;
+            while (*end != 0)
             {
-                sbyte* end = stringDestination;
-                while (*end != 0)
-                {
-                    end++;
-                }
-                int destinationLength = (int)(end - stringDestination);
-                strcpy_s(stringDestination, (uint)destinationLength, (sbyte*)ansiString.ToPointer());
+                end++;
             }
-            finally
+            int destinationLength = (int)(end - stringDestination);
+            int error = strcpy_s(stringDestination, (uint)destinationLength, (sbyte*)ansiString.ToPointer());
+            if (error != 0)
             {
-                Marshal.FreeHGlobal(ansiString);
+                throw new ArgumentException("strcpy_s failed with error " + error + ": the value does not fit the buffer of "
+                    + destinationLength + " bytes.");
             }
         }
-        catch (Exception)
+        finally
         {
+            Marshal.FreeHGlobal(ansiString);
         }
     }
 
@@ -745,32 +745,31 @@ internal class Module1
         {
             return;
         }
+        // The cut counts characters before ANSI conversion, so code-page characters that
+        // become several bytes can still exceed maxLength bytes.
+        if (@string.Length >= maxLength)
+        {
+            @string = @string.Substring(0, maxLength - 1);
+        }
+        IntPtr ansiString = Marshal.StringToHGlobalAnsi(@string);
         try
         {
-            // The cut counts characters before ANSI conversion, so code-page characters that
-            // become several bytes can still exceed maxLength bytes.
-            if (@string.Length >= maxLength)
+            sbyte* end = stringDestination;
+            while (*end != 0)
             {
-                @string = @string.Substring(0, maxLength - 1);
+                end++;
             }
-            IntPtr ansiString = Marshal.StringToHGlobalAnsi(@string);
-            try
+            int destinationLength = (int)(end - stringDestination);
+            int error = strcpy_s(stringDestination, (uint)destinationLength, (sbyte*)ansiString.ToPointer());
+            if (error != 0)
             {
-                sbyte* end = stringDestination;
-                while (*end != 0)
-                {
-                    end++;
-                }
-                int destinationLength = (int)(end - stringDestination);
-                strcpy_s(stringDestination, (uint)destinationLength, (sbyte*)ansiString.ToPointer());
-            }
-            finally
-            {
-                Marshal.FreeHGlobal(ansiString);
+                throw new ArgumentException("strcpy_s failed with error " + error + ": the value does not fit the buffer of "
+                    + destinationLength + " bytes.");
             }
         }
-        catch (Exception)
+        finally
         {
+            Marshal.FreeHGlobal(ansiString);
         }
     }
 
@@ -801,10 +800,18 @@ internal class Module1
     internal static unsafe int DateTimeNow(sbyte* result)
     {
         DateTime now = DateTime.Now;
-        // "K" appends the local UTC offset, for example 2024-01-31T14:05:09+01:00. The invariant
-        // culture keeps the separators fixed.
-        ExportString(now.ToString("yyyy-MM-ddTHH:mm:ssK", CultureInfo.InvariantCulture), result);
-        return 0;
+        try
+        {
+            // "K" appends the local UTC offset, for example 2024-01-31T14:05:09+01:00. The
+            // invariant culture keeps the separators fixed.
+            ExportString(now.ToString("yyyy-MM-ddTHH:mm:ssK", CultureInfo.InvariantCulture), result);
+            return 0;
+        }
+        catch (Exception ex)
+        {
+            Globals.lastException = ex;
+            return 1;
+        }
     }
 
     internal static unsafe int XmlValidate(sbyte* xmlFile, sbyte* schemaFile, bool* result)

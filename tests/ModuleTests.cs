@@ -67,7 +67,8 @@ public unsafe class ModuleTests
     public void ExportStringRefusesAnswerLongerThanBuffer()
     {
         sbyte* result = Host.Buffer("", 10);
-        Assert.Equal(0, Module1.DateTimeNow(result));
+        Assert.Equal(1, Module1.DateTimeNow(result));
         Assert.Equal(0, result[0]);
+        Assert.StartsWith("[ArgumentException]strcpy_s failed with error 34", Host.LastException());
     }
 }
