@@ -16,7 +16,7 @@ internal class Module1
     /// </summary>
     [DllImport("msvcr110.dll", EntryPoint = "strcpy_s", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int strcpy_s(sbyte* p0, uint p1, sbyte* p2);
+    internal static extern unsafe int strcpy_s(sbyte* destination, uint destinationSize, sbyte* source);
 
     internal static int UseImmersiveDarkMode(int hwnd)
     {
