@@ -704,15 +704,15 @@ internal class Module1
     /// zero gives a size of 255 for strcpy_s, which holds at most 254 characters and the
     /// terminator. A buffer whose first byte is zero reports a size of 0.
     /// </summary>
-    internal static unsafe void ExportString(string @string, sbyte* stringDestination)
+    internal static unsafe void ExportString(string value, sbyte* stringDestination)
     {
         // A null or empty value leaves the caller's buffer as it was, blanks included, so the
         // caller cannot tell "nothing" from an untouched buffer by content alone.
-        if (string.IsNullOrEmpty(@string))
+        if (string.IsNullOrEmpty(value))
         {
             return;
         }
-        IntPtr ansiString = Marshal.StringToHGlobalAnsi(@string);
+        IntPtr ansiString = Marshal.StringToHGlobalAnsi(value);
         try
         {
             sbyte* end = stringDestination;
@@ -739,19 +739,19 @@ internal class Module1
     /// terminator. With 1024, at most 1023 characters remain. The scanned buffer size still applies
     /// as a second limit.
     /// </summary>
-    internal static unsafe void ExportString(string @string, sbyte* stringDestination, int maxLength)
+    internal static unsafe void ExportString(string value, sbyte* stringDestination, int maxLength)
     {
-        if (string.IsNullOrEmpty(@string))
+        if (string.IsNullOrEmpty(value))
         {
             return;
         }
         // The cut counts characters before ANSI conversion, so code-page characters that
         // become several bytes can still exceed maxLength bytes.
-        if (@string.Length >= maxLength)
+        if (value.Length >= maxLength)
         {
-            @string = @string.Substring(0, maxLength - 1);
+            value = value.Substring(0, maxLength - 1);
         }
-        IntPtr ansiString = Marshal.StringToHGlobalAnsi(@string);
+        IntPtr ansiString = Marshal.StringToHGlobalAnsi(value);
         try
         {
             sbyte* end = stringDestination;
