@@ -984,17 +984,16 @@ internal class Module1
 
     internal static unsafe int ZplRender(int dpmm, int width, int height, sbyte* content, sbyte* output, sbyte* error)
     {
-        // Width and height arrive in hundredths, so 10160 becomes 101.60. Decimal division keeps
-        // that exact.
-        int divisor = 100;
         Globals.lastException = null;
         try
         {
             string contentText = new string(content);
             string outputFile = new string(output);
             string errorMessage = "";
-            decimal widthValue = (decimal)width / (decimal)divisor;
-            decimal heightValue = (decimal)height / (decimal)divisor;
+            // Width and height arrive in hundredths, so 10160 becomes 101.60. Decimal division
+            // keeps that exact.
+            decimal widthValue = width / 100m;
+            decimal heightValue = height / 100m;
             // When Render returns false it supplies its own message. That message goes to the
             // error buffer with code 3, and lastException stays null.
             if (Xbp2NetService.ZplPrinter.Render(dpmm, widthValue, heightValue, contentText, outputFile, ref errorMessage))
