@@ -184,7 +184,7 @@ internal class Module1
                 return 2;
             }
             ExportString(Globals.ftpClientList[Globals.ftpClientListEnumerator], listItem);
-            Globals.ftpClientListEnumerator = Globals.ftpClientListEnumerator + 1;
+            Globals.ftpClientListEnumerator++;
             return 0;
         }
         catch (Xbp2NetService.FtpException ex)
@@ -854,7 +854,7 @@ internal class Module1
                 return 2;
             }
             ExportString(Globals.XmlValidationErrors[Globals.XmlValidationErrorsEnumerator], error);
-            Globals.XmlValidationErrorsEnumerator = Globals.XmlValidationErrorsEnumerator + 1;
+            Globals.XmlValidationErrorsEnumerator++;
             return 0;
         }
         catch (Exception ex)
